@@ -1,0 +1,129 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using MilaLio.DBService;
+using MilaLio.Stdlib;
+
+namespace MilaLio.Forms
+{
+    /// <summary>
+    /// メッセージとエラーの表示
+    /// </summary>
+    public static class errinfo
+    {
+        public static void MsgShow(Form owner, string strMsg)
+        {
+            MessageBox.Show(owner, strMsg, null != owner ? owner.Text : string.Empty);
+        }
+
+        /// <summary>
+        /// データベースのエラーを表示
+        /// </summary>
+        public static void MsgShow(Form owner, websqlcmd aSrv)
+        {
+            MsgShow(owner, aSrv.strErrMsg);
+        }
+
+        /// <summary>
+        /// 例外をトレースに記録して表示
+        /// </summary>
+        public static void WarningLog(Form owner, Exception ex, string strMethod)
+        {
+            System.Diagnostics.Trace.TraceWarning("{0}: {1}", strMethod, ex);
+            MsgShow(owner, string.Format("{0}: {1}", strMethod, ex.Message));
+        }
+    }
+
+    /// <summary>
+    /// 破棄されるまで待ちカーソルにする
+    /// </summary>
+    public class CCursor : IDisposable
+    {
+        readonly Form owner;
+
+        public CCursor(Form owner)
+        {
+            this.owner = owner;
+            this.owner.Cursor = Cursors.WaitCursor;
+        }
+
+        public void Dispose()
+        {
+            this.owner.Cursor = Cursors.Default;
+        }
+    }
+
+    /// <summary>
+    /// 全フォームの基本フォーム（INI ファイル、親フォーム、タブ）
+    /// </summary>
+    public class BaseForm : Form
+    {
+        public IniFileHandler iniFile;
+        public BaseForm formOwner;
+        public TabControl tabCon;
+
+        public void form_Init(string iniFileName)
+        {
+            this.iniFile = new IniFileHandler(iniFileName);
+        }
+
+        public void SetOwner(BaseForm owner, TabControl tabControl)
+        {
+            this.formOwner = owner;
+            this.tabCon = tabControl;
+        }
+
+        /// <summary>
+        /// INI ファイルのフォルダから見たパス
+        /// </summary>
+        public string IniPath(string strPath)
+        {
+            return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(this.iniFile.iniFileName)), strPath);
+        }
+    }
+
+    /// <summary>
+    /// 表を一覧表示する基本フォーム
+    /// </summary>
+    public class GridViewForm : BaseForm
+    {
+        public DataGridView dataGridView1 = new DataGridView()
+        {
+            Dock = DockStyle.Fill,
+            ReadOnly = true,
+            AllowUserToAddRows = false,
+            SelectionMode = DataGridViewSelectionMode.FullRowSelect
+        };
+        public string strAppName = string.Empty;
+        public int MenuLevel;
+        public string[] strDBMS;
+        public string[] strReplaceParams;
+
+        public GridViewForm()
+        {
+            this.Controls.Add(this.dataGridView1);
+        }
+
+        public DataTable DTable
+        {
+            get { return (DataTable)this.dataGridView1.DataSource; }
+            set { this.dataGridView1.DataSource = value; }
+        }
+
+        /// <summary>
+        /// 接続文字列（業務、エラーログ）
+        /// </summary>
+        public void SetDBMS(params string[] strConnect)
+        {
+            this.strDBMS = strConnect;
+        }
+
+        /// <summary>
+        /// SQL の置換パラメータ（利用者、パスワード、部署、職種、患者番号）
+        /// </summary>
+        public void SetReplaceParams(params string[] strParams)
+        {
+            this.strReplaceParams = strParams;
+        }
+    }
+}

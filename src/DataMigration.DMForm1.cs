@@ -18,7 +18,6 @@ namespace DataMigration
 
         public DMForm1()
         {
-            this.Text = "データベース移行ツール";
             foreach (ConnectionStringSettings cs in ConfigurationManager.ConnectionStrings)
             {
                 this.cmbSource.Items.Add(cs.Name);
@@ -26,8 +25,7 @@ namespace DataMigration
             }
             Button btnRun = new Button() { Text = "移行", Dock = DockStyle.Top };
             btnRun.Click += (s, e) => Migrate();
-            this.Controls.AddRange(new Control[] { btnRun, this.txtTable, new Label() { Text = "テーブル名", Dock = DockStyle.Top },
-                this.cmbTarget, new Label() { Text = "移行先", Dock = DockStyle.Top }, this.cmbSource, new Label() { Text = "移行元", Dock = DockStyle.Top } });
+            this.Controls.AddRange(new Control[] { btnRun, this.txtTable, this.cmbTarget, this.cmbSource, new Label() { Text = "移行元 / 移行先 / テーブル名", Dock = DockStyle.Top } });
         }
 
         internal void Migrate()

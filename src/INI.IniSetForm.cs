@@ -16,7 +16,6 @@ namespace INI
         public IniSetForm()
         {
             this.Text = "環境設定";
-            this.dataGridView1.ReadOnly = false;
             Button btnCancel = new Button() { Text = "キャンセル", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel };
             this.btnSave.Click += (s, e) =>
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Windows.Forms;
 using MilaLio.DBService;
 using MilaLio.Stdlib;
@@ -13,24 +14,18 @@ namespace MilaLio.Forms
     {
         public static void MsgShow(Form owner, string strMsg)
         {
-            MessageBox.Show(owner, strMsg, null != owner ? owner.Text : string.Empty);
+            MessageBox.Show(owner, strMsg);
         }
 
-        /// <summary>
-        /// データベースのエラーを表示
-        /// </summary>
         public static void MsgShow(Form owner, websqlcmd aSrv)
         {
             MsgShow(owner, aSrv.strErrMsg);
         }
 
-        /// <summary>
-        /// 例外をトレースに記録して表示
-        /// </summary>
         public static void WarningLog(Form owner, Exception ex, string strMethod)
         {
             System.Diagnostics.Trace.TraceWarning("{0}: {1}", strMethod, ex);
-            MsgShow(owner, string.Format("{0}: {1}", strMethod, ex.Message));
+            MsgShow(owner, strMethod + ": " + ex.Message);
         }
     }
 
@@ -39,12 +34,12 @@ namespace MilaLio.Forms
     /// </summary>
     public class CCursor : IDisposable
     {
-        readonly Form owner;
+        Form owner;
 
         public CCursor(Form owner)
         {
             this.owner = owner;
-            this.owner.Cursor = Cursors.WaitCursor;
+            owner.Cursor = Cursors.WaitCursor;
         }
 
         public void Dispose()
@@ -54,7 +49,7 @@ namespace MilaLio.Forms
     }
 
     /// <summary>
-    /// 全フォームの基本フォーム（INI ファイル、親フォーム、タブ）
+    /// 全フォームの基本フォーム
     /// </summary>
     public class BaseForm : Form
     {
@@ -78,7 +73,7 @@ namespace MilaLio.Forms
         /// </summary>
         public string IniPath(string strPath)
         {
-            return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(this.iniFile.iniFileName)), strPath);
+            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(this.iniFile.iniFileName)), strPath);
         }
     }
 
@@ -87,13 +82,7 @@ namespace MilaLio.Forms
     /// </summary>
     public class GridViewForm : BaseForm
     {
-        public DataGridView dataGridView1 = new DataGridView()
-        {
-            Dock = DockStyle.Fill,
-            ReadOnly = true,
-            AllowUserToAddRows = false,
-            SelectionMode = DataGridViewSelectionMode.FullRowSelect
-        };
+        public DataGridView dataGridView1 = new DataGridView() { Dock = DockStyle.Fill, AllowUserToAddRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect };
         public string strAppName = string.Empty;
         public int MenuLevel;
         public string[] strDBMS;
@@ -119,7 +108,7 @@ namespace MilaLio.Forms
         }
 
         /// <summary>
-        /// SQL の置換パラメータ（利用者、パスワード、部署、職種、患者番号）
+        /// SQL の置換値（利用者、パスワード、部署、職種、患者番号）
         /// </summary>
         public void SetReplaceParams(params string[] strParams)
         {

@@ -12,27 +12,19 @@ namespace MilaLio.Stdlib
     public static class Tool
     {
         /// <summary>
-        /// C の atoi と同じく、先頭の空白と符号の後の数字だけを整数にする（数字が無ければ 0）
+        /// C の atoi と同じく、先頭の空白と符号に続く数字だけを整数にする（数字が無ければ 0）
         /// </summary>
         public static int atoi(string str)
         {
             str = (str ?? string.Empty).TrimStart();
-            int n = 0, nPos = 0, nSign = 1;
-            if (str.Length > 0 && (str[0] == '-' || str[0] == '+'))
-            {
-                nSign = str[0] == '-' ? -1 : 1;
-                nPos = 1;
-            }
-            for (; nPos < str.Length && str[nPos] >= '0' && str[nPos] <= '9'; nPos++)
+            int n = 0, nPos = str.StartsWith("-") || str.StartsWith("+") ? 1 : 0;
+            for (; nPos < str.Length && "0123456789".IndexOf(str[nPos]) >= 0; nPos++)
             {
                 n = n * 10 + (str[nPos] - '0');
             }
-            return nSign * n;
+            return str.StartsWith("-") ? -n : n;
         }
 
-        /// <summary>
-        /// 空でなければ true
-        /// </summary>
         public static bool IsNoEmpty(string str)
         {
             return !string.IsNullOrEmpty(str);
@@ -52,41 +44,34 @@ namespace MilaLio.Stdlib
         }
 
         /// <summary>
-        /// 行がセクション見出しなら、そのセクションかどうかを返す
+        /// 各行と、その行がセクション内のキーかどうか（セクション見出しの行は null）
         /// </summary>
-        static bool? IsSection(string strLine, string strSection)
+        IEnumerable<KeyValuePair<string, bool?>> ReadLines(string strSection)
         {
-            string str = strLine.Trim();
-            if (!str.StartsWith("[")) { return null; }
-            return string.Equals(str.Trim('[', ']').Trim(), strSection, StringComparison.OrdinalIgnoreCase);
-        }
-
-        static bool IsKey(string strLine)
-        {
-            return strLine.Contains("=") && !strLine.TrimStart().StartsWith(";");
-        }
-
-        string[] ReadLines()
-        {
-            return File.Exists(this.iniFileName) ? File.ReadAllLines(this.iniFileName, Encoding.UTF8) : new string[0];
+            bool bIn = false;
+            foreach (string str in File.Exists(this.iniFileName) ? File.ReadAllLines(this.iniFileName, Encoding.UTF8) : new string[0])
+            {
+                string strTrim = str.Trim();
+                bool bHead = strTrim.StartsWith("[");
+                if (bHead) { bIn = string.Equals(strTrim.Trim('[', ']').Trim(), strSection, StringComparison.OrdinalIgnoreCase); }
+                yield return new KeyValuePair<string, bool?>(str, bHead && bIn ? (bool?)null : bIn && str.Contains("=") && !strTrim.StartsWith(";"));
+            }
         }
 
         /// <summary>
-        /// セクションのキーと値の一覧（キー, 値）
+        /// セクションのキーと値の表
         /// </summary>
         public DataTable GetSection(string strSection)
         {
             DataTable dt = new DataTable(strSection);
             dt.Columns.Add("キー");
             dt.Columns.Add("値");
-            bool bIn = false;
-            foreach (string str in ReadLines())
+            foreach (KeyValuePair<string, bool?> kv in ReadLines(strSection))
             {
-                bIn = IsSection(str, strSection) ?? bIn;
-                if (bIn && IsKey(str))
+                if (true == kv.Value)
                 {
-                    int n = str.IndexOf('=');
-                    dt.Rows.Add(str.Substring(0, n).Trim(), str.Substring(n + 1).Trim());
+                    int n = kv.Key.IndexOf('=');
+                    dt.Rows.Add(kv.Key.Substring(0, n).Trim(), kv.Key.Substring(n + 1).Trim());
                 }
             }
             return dt;
@@ -98,29 +83,27 @@ namespace MilaLio.Stdlib
         public void WriteSection(string strSection, DataTable dt)
         {
             List<string> lst = new List<string>();
-            bool bIn = false;
             int nAt = -1;
-            foreach (string str in ReadLines())
+            foreach (KeyValuePair<string, bool?> kv in ReadLines(strSection))
             {
-                bIn = IsSection(str, strSection) ?? bIn;
-                if (!bIn || !IsKey(str)) { lst.Add(str); }
-                if (bIn && nAt < 0) { nAt = lst.Count; }
+                if (true != kv.Value) { lst.Add(kv.Key); }
+                if (null == kv.Value) { nAt = lst.Count; }
             }
             if (nAt < 0)
             {
                 lst.Add("[" + strSection + "]");
                 nAt = lst.Count;
             }
-            foreach (DataRow dr in dt.Select(string.Empty, string.Empty, DataViewRowState.CurrentRows))
+            foreach (DataRow dr in dt.Select())
             {
                 lst.Insert(nAt++, dr[0] + "=" + dr[1]);
             }
-            File.WriteAllLines(this.iniFileName, lst, new UTF8Encoding(false));
+            File.WriteAllLines(this.iniFileName, lst);
         }
 
         public string GetIniString(string strSection, string strKey, string strDefault)
         {
-            foreach (DataRow dr in GetSection(strSection).Rows)
+            foreach (DataRow dr in GetSection(strSection).Select())
             {
                 if (string.Equals((string)dr[0], strKey, StringComparison.OrdinalIgnoreCase)) { return (string)dr[1]; }
             }
@@ -130,7 +113,7 @@ namespace MilaLio.Stdlib
         public bool GetIniBool(string strSection, string strKey, bool bDefault)
         {
             string str = GetIniString(strSection, strKey, string.Empty).ToLower();
-            return str == string.Empty ? bDefault : (str == "true" || Tool.atoi(str) != 0);
+            return string.Empty == str ? bDefault : "true" == str || 0 != Tool.atoi(str);
         }
 
         public int GetIniInt(string strSection, string strKey, int nDefault)

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MilaLio.Controls.DataGridMenu;
@@ -20,9 +19,7 @@ namespace UseDBAccess
         [STAThread]
         static void Main(string[] args)
         {
-            Application.EnableVisualStyles();
-            Application.Run(new MainForm(args.Length > 0 ? args[0]
-                : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UseDBAccess.ini")));
+            Application.Run(new MainForm(args.Length > 0 ? args[0] : Path.Combine(Application.StartupPath, "UseDBAccess.ini")));
         }
     }
 
@@ -32,7 +29,7 @@ namespace UseDBAccess
     public class MainForm : BaseForm
     {
         public FlowLayoutPanel pnlMenu = new FlowLayoutPanel() { Dock = DockStyle.Top, AutoSize = true };
-        public ToolStripStatusLabel toolLabe = new ToolStripStatusLabel();
+        ToolStripStatusLabel toolLabe = new ToolStripStatusLabel();
         DataTable dtMaster;
 
         public MainForm(string iniFileName)
@@ -43,16 +40,14 @@ namespace UseDBAccess
             this.Text = "UseDBAccess";
             this.Size = new System.Drawing.Size(900, 600);
             this.tabCon = new TabControl() { Dock = DockStyle.Fill };
-            this.Controls.Add(this.tabCon);
-            this.Controls.Add(this.pnlMenu);
-            this.Controls.Add(new StatusStrip() { Items = { this.toolLabe } });
+            this.Controls.AddRange(new Control[] { this.tabCon, this.pnlMenu, new StatusStrip() { Items = { this.toolLabe } } });
 
             string strTable = this.iniFile.GetIniString("Menu", "MasterTable", string.Empty);
             if (Tool.IsNoEmpty(strTable))
             {
                 using (websqlcmd aSrv = dbsvex.SetDataServer(this, "orcl_okitlhr", ""))
                 {
-                    this.dtMaster = aSrv.fill(new string[] { "select * from " + strTable + " order by NO" }).Tables.Cast<DataTable>().FirstOrDefault();
+                    this.dtMaster = aSrv.fill(new string[] { "select * from " + strTable + " order by NO" }).Tables["Table0"];
                     this.toolLabe.Text = aSrv.strErrMsg;
                 }
             }
@@ -70,46 +65,43 @@ namespace UseDBAccess
         }
 
         /// <summary>
-        /// ボタンの LParam（INI の [Menu] か、マスターの行）。項目が無ければ null
+        /// ボタンの LParam（マスターの行か INI の [Menu]）。項目が無ければ null
         /// </summary>
         LParam GetParam(Button bt)
         {
             LParam lp = new LParam();
-            if (null != this.dtMaster)
-            {
-                if ((int)bt.Tag > this.dtMaster.Rows.Count) { return null; }
-                lp.GetMasterParam(this.dtMaster.Rows[(int)bt.Tag - 1]);
-            }
-            else
+            if (null == this.dtMaster)
             {
                 lp.GetIniString(bt, "Menu", this.iniFile.iniFileName);
+            }
+            else if ((int)bt.Tag <= this.dtMaster.Rows.Count)
+            {
+                lp.GetMasterParam(this.dtMaster.Rows[(int)bt.Tag - 1]);
             }
             return Tool.IsNoEmpty(lp.strTitle) ? lp : null;
         }
 
         /// <summary>
-        /// クラスのメソッドを呼ぶか、プログラムを起動する
+        /// クラスのメソッドを呼ぶ（TabPage が返ればタブに追加）か、プログラムを起動する
         /// </summary>
-        public void Launch(LParam lp)
+        void Launch(LParam lp)
         {
             try
             {
-                if (Tool.IsNoEmpty(lp.strClass[0]) && Tool.IsNoEmpty(lp.strMethod[0]))
+                if (Tool.IsNoEmpty(lp.strClass[0]))
                 {
                     Type t = Type.GetType(lp.strClass[0], true);
-                    MenuParam mp = new MenuParam()
-                    {
-                        dgv = null == this.tabCon.SelectedTab ? null : FindGrid(this.tabCon.SelectedTab),
-                        fOwner = this,
-                        tabCon = this.tabCon,
-                        toolLabe = this.toolLabe,
-                        strTitle = lp.strTitle,
-                        strParam = lp.strParam,
-                        strOptions = lp.strOptions
-                    };
-                    object o = t.GetMethod(lp.strMethod[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                        .Invoke(Activator.CreateInstance(t, true), new object[] { mp });
-                    TabPage tp = o as TabPage;
+                    TabPage tp = t.GetMethod(lp.strMethod[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .Invoke(Activator.CreateInstance(t), new object[] { new MenuParam()
+                        {
+                            dgv = FindGrid(this.tabCon.SelectedTab),
+                            fOwner = this,
+                            tabCon = this.tabCon,
+                            toolLabe = this.toolLabe,
+                            strTitle = lp.strTitle,
+                            strParam = lp.strParam,
+                            strOptions = lp.strOptions
+                        } }) as TabPage;
                     if (null != tp)
                     {
                         this.tabCon.TabPages.Add(tp);
@@ -123,12 +115,13 @@ namespace UseDBAccess
             }
             catch (Exception ex)
             {
-                errinfo.WarningLog(this, ex is TargetInvocationException ? ex.InnerException : ex, lp.strMethod[0]);
+                errinfo.WarningLog(this, ex.InnerException ?? ex, lp.strMethod[0]);
             }
         }
 
         static DataGridView FindGrid(Control ctl)
         {
+            if (null == ctl) { return null; }
             foreach (Control c in ctl.Controls)
             {
                 DataGridView dgv = c as DataGridView ?? FindGrid(c);

@@ -12,7 +12,6 @@ namespace UControl
 
         public UserControl10()
         {
-            this.dataGridView1.ReadOnly = false;
             this.dataGridView1.AllowUserToAddRows = true;
             this.btnSave.Click += (s, e) => this.iniFile.WriteSection("Security", this.DTable);
             this.Controls.Add(this.btnSave);

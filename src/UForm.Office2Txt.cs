@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
@@ -10,7 +9,7 @@ using MilaLio.Forms;
 namespace UForm
 {
     /// <summary>
-    /// フォルダの Word・Excel・PowerPoint ファイルから検索文字を含む文章を抜き出す
+    /// フォルダの .docx .xlsx .pptx から検索文字を含む段落・セルを抜き出す
     /// </summary>
     public class Office2Txt : BaseForm
     {
@@ -22,22 +21,11 @@ namespace UForm
 
         public Office2Txt()
         {
-            this.Text = "Office ファイルの検索";
             this.dTable.Columns.Add("ファイル名");
             this.dTable.Columns.Add("テキスト");
-            Button btnFolder = new Button() { Text = "フォルダ...", Dock = DockStyle.Top };
-            btnFolder.Click += (s, e) =>
-            {
-                using (FolderBrowserDialog dlg = new FolderBrowserDialog())
-                {
-                    if (dlg.ShowDialog(this) == DialogResult.OK) { this.txtFolder.Text = dlg.SelectedPath; }
-                }
-            };
             Button btnCancel = new Button() { Text = "キャンセル", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel };
             this.btnOK.Click += (s, e) => Find();
-            this.Controls.AddRange(new Control[] { this.txtFind, new Label() { Text = "検索文字", Dock = DockStyle.Top },
-                btnFolder, this.txtFolder, new Label() { Text = "フォルダ", Dock = DockStyle.Top }, this.btnOK, btnCancel });
-            this.CancelButton = btnCancel;
+            this.Controls.AddRange(new Control[] { this.txtFind, this.txtFolder, new Label() { Text = "フォルダ / 検索文字", Dock = DockStyle.Top }, this.btnOK, btnCancel });
         }
 
         void Find()
@@ -48,19 +36,18 @@ namespace UForm
                 errinfo.MsgShow(this, "フォルダと検索文字を入力してください。");
                 return;
             }
-            foreach (string strFile in Directory.GetFiles(this.txtFolder.Text))
+            foreach (string strFile in Directory.GetFiles(this.txtFolder.Text).Where(x => new[] { ".docx", ".xlsx", ".pptx" }.Contains(Path.GetExtension(x).ToLower())))
             {
-                if (!new[] { ".docx", ".xlsx", ".pptx" }.Contains(Path.GetExtension(strFile).ToLower())) { continue; }
                 using (ZipArchive zip = ZipFile.OpenRead(strFile))
                 {
-                    // 段落 (w:p, a:p) と Excel の文字列 (si, is) ごとに、その中の t 要素をつなげる
+                    // 段落 (w:p, a:p) と Excel の文字列 (si, is) ごとに、中の t 要素をつなげる
                     foreach (ZipArchiveEntry ent in zip.Entries.Where(x => x.FullName.EndsWith(".xml")))
                     {
                         using (Stream st = ent.Open())
                         {
                             foreach (XElement el in XDocument.Load(st).Descendants().Where(x => new[] { "p", "si", "is" }.Contains(x.Name.LocalName)))
                             {
-                                string str = string.Concat(el.Descendants().Where(x => x.Name.LocalName == "t").Select(x => x.Value));
+                                string str = string.Concat(el.Descendants().Where(x => "t" == x.Name.LocalName).Select(x => x.Value));
                                 if (str.Contains(this.dFindTxt)) { this.dTable.Rows.Add(Path.GetFileName(strFile), str); }
                             }
                         }

@@ -18,13 +18,12 @@ namespace UForm
 
         public PictureResize()
         {
-            this.Text = "画像リサイズ";
             Button btnAdd = new Button() { Text = "画像の追加...", Dock = DockStyle.Top };
             btnAdd.Click += (s, e) =>
             {
-                using (OpenFileDialog dlg = new OpenFileDialog() { Multiselect = true, Filter = "画像|*.jpg;*.jpeg;*.png;*.bmp;*.gif;*.tif" })
+                using (OpenFileDialog dlg = new OpenFileDialog() { Multiselect = true })
                 {
-                    if (dlg.ShowDialog(this) == DialogResult.OK) { this.lstFiles.Items.AddRange(dlg.FileNames); }
+                    if (DialogResult.OK == dlg.ShowDialog(this)) { this.lstFiles.Items.AddRange(dlg.FileNames); }
                 }
             };
             this.btnRun.Click += (s, e) => Run();
@@ -41,19 +40,14 @@ namespace UForm
             }
             foreach (string strFile in this.lstFiles.Items)
             {
-                string strDir = Path.Combine(Path.GetDirectoryName(strFile), this.ComFileName);
-                Directory.CreateDirectory(strDir);
+                string strDir = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(strFile), this.ComFileName)).FullName;
                 using (Image img = Image.FromFile(strFile))
-                using (Bitmap bmp = new Bitmap(nWidth, System.Math.Max(1, img.Height * nWidth / img.Width)))
+                using (Bitmap bmp = new Bitmap(img, nWidth, System.Math.Max(1, img.Height * nWidth / img.Width)))
                 {
-                    using (Graphics g = Graphics.FromImage(bmp))
-                    {
-                        g.DrawImage(img, 0, 0, bmp.Width, bmp.Height);
-                    }
                     bmp.Save(Path.Combine(strDir, Path.GetFileNameWithoutExtension(strFile) + ".jpg"), ImageFormat.Jpeg);
                 }
             }
-            errinfo.MsgShow(this, string.Format("{0} 件保存しました。", this.lstFiles.Items.Count));
+            errinfo.MsgShow(this, this.lstFiles.Items.Count + " 件保存しました。");
         }
     }
 }

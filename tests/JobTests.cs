@@ -13,27 +13,22 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>
-/// 各ジョブをメイン画面のボタンから動かす（INI は出荷用のものを一時フォルダに写す）
-/// </summary>
+// 各ジョブを、出荷する INI を写した一時フォルダのメイン画面のボタンから動かす
 public class JobTests : IDisposable
 {
-    string strDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+    string strDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
     MainForm main;
-    string Ini => Path.Combine(strDir, "UseDBAccess.ini");
 
     public JobTests()
     {
-        Directory.CreateDirectory(strDir);
-        File.Copy("UseDBAccess.ini", Ini);
-        File.Copy("report.txt", Path.Combine(strDir, "report.txt"));
-        Public.ps_mainbranch = "Main";
+        File.Copy("UseDBAccess.ini", P("UseDBAccess.ini"));
+        File.Copy("report.txt", P("report.txt"));
         main = Open();
     }
 
     public void Dispose() => main.Dispose();
 
-    MainForm Open() { MainForm m = new MainForm(Ini); m.Show(); return m; }
+    MainForm Open() { MainForm m = new MainForm(P("UseDBAccess.ini")); m.Show(); return m; }
 
     string P(string str) => Path.Combine(strDir, str);
 
@@ -41,21 +36,30 @@ public class JobTests : IDisposable
 
     T Tab<T>() => (T)(object)main.tabCon.SelectedTab.Controls[0];
 
-    /// <summary>次に開くモーダル画面に act を行う。戻り値はメッセージボックスの文</summary>
+    // 次に開くモーダル画面に act を行って閉じ、メッセージボックスの文を返す（act の失敗はここで投げる）
     static Func<string> OnDialog(Action<Form> act = null)
     {
         string str = null;
+        Exception err = null;
         Timer t = new Timer() { Interval = 100 };
         t.Tick += (s, e) =>
         {
             Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal);
             if (null == f) { return; }
             t.Dispose();
-            str = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f);
-            (act ?? (x => x.Close()))(f);
+            str = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f) as string;
+            try { act?.Invoke(f); } catch (Exception ex) { err = ex; }
+            if (DialogResult.None == f.DialogResult) { f.Close(); }
         };
         t.Start();
-        return () => str;
+        return () => null == err ? str : throw err;
+    }
+
+    void Dialog<T>(string strTitle, Action<T> act) where T : Form
+    {
+        Func<string> r = OnDialog(f => act((T)f));
+        Click(strTitle);
+        r();
     }
 
     static DataTable Sql(string strSql, string strName = "orcl_okitlhr")
@@ -64,30 +68,29 @@ public class JobTests : IDisposable
         {
             DataSet ds = c.fill(new[] { strSql });
             Assert.Equal(string.Empty, c.strErrMsg);
-            return ds.Tables.Count > 0 ? ds.Tables[0] : null;
+            return ds.Tables["Table0"];
         }
     }
 
     [Fact]
     public void Rules_IniAndAtoi()
     {
-        File.WriteAllText(Ini, "[A]\nb=TRUE\nn= 12x\n;c=1\n");
-        IniFileHandler ini = new IniFileHandler(Ini);
+        File.WriteAllText(P("a.ini"), "[A]\nb=TRUE\nn= 12x\n;c=1\n");
+        IniFileHandler ini = new IniFileHandler(P("a.ini"));
         Assert.Equal("d", ini.GetIniString("a", "c", "d"));
         Assert.True(ini.GetIniBool("A", "B", false));
-        Assert.Equal(12, ini.GetIniInt("A", "n", 0));
-        Assert.Equal(7, ini.GetIniInt("A", "none", 7));
-        Assert.Equal(new[] { -42, 0, 3 }, new[] { " -42abc", "x1", "+3" }.Select(Tool.atoi));
+        Assert.Equal(new[] { 12, 7 }, new[] { "n", "x" }.Select(k => ini.GetIniInt("A", k, 7)));
+        Assert.Equal(new[] { -42, 0, 3 }, new[] { " -42a", "x1", "+3" }.Select(Tool.atoi));
     }
 
     [Fact]
     public void Menu_FromIniAndMaster()
     {
         Assert.Equal(16, main.pnlMenu.Controls.Count);
-        Sql("delete from T_MENU; insert into T_MENU (NO, text, title, class, method) values (2, '', 'アセンブリ', 'UseDBAccess.MainTabApp', 'Get_Assembly'), (1, 'プリンター', 'x', '', '')");
-        File.AppendAllText(Ini, "[Menu]\nMasterTable=T_MENU\n");
+        Sql("delete from T_MENU; insert into T_MENU (NO, text, title, class, method) values (2, '', 'アセンブリ', 'UseDBAccess.MainTabApp', 'Get_Assembly'), (1, 'A', 'x', '', '')");
+        File.AppendAllText(P("UseDBAccess.ini"), "[Menu]\nMasterTable=T_MENU\n");
         main = Open();
-        Assert.Equal(new[] { "プリンター", "アセンブリ" }, main.pnlMenu.Controls.Cast<Button>().Select(b => b.Text));
+        Assert.Equal(new[] { "A", "アセンブリ" }, main.pnlMenu.Controls.Cast<Button>().Select(b => b.Text));
         Click("アセンブリ");
         Assert.IsType<UForm.formView7>(Tab<Form>());
     }
@@ -98,22 +101,21 @@ public class JobTests : IDisposable
         Click("アセンブリ読込み");
         Click("アセンブリ読込み");
         Assert.Equal(1, main.tabCon.TabCount);
-        UForm.formView7 f = Tab<UForm.formView7>();
-        Assert.Contains(f.DTable.Rows.Cast<DataRow>(), r => "UseDBAccess" == (string)r[0]);
-        f.dataGridView1.ClearSelection();
+        DataGridView g = Tab<UForm.formView7>().dataGridView1;
+        Assert.Contains(g.Rows.Cast<DataGridViewRow>(), r => "UseDBAccess".Equals(r.Cells[0].Value));
+        g.ClearSelection();
         Func<string> msg = OnDialog();
         Click("行列入替");
         Assert.Equal("行を選択してください。", msg());
-        f.dataGridView1.Rows[0].Selected = f.dataGridView1.Rows[1].Selected = true;
+        g.Rows[0].Selected = g.Rows[1].Selected = true;
         Click("行列入替");
-        DataTable dt = Application.OpenForms.OfType<USuccession.Succession03>().Last().DTable;
-        Assert.Equal(new object[] { 1, "名称", f.dataGridView1.SelectedRows[0].Cells[0].Value, f.dataGridView1.SelectedRows[1].Cells[0].Value }, dt.Rows[0].ItemArray);
+        Assert.Equal(new object[] { 1, "名称", g.SelectedRows[0].Cells[0].Value, g.SelectedRows[1].Cells[0].Value },
+            Application.OpenForms.OfType<USuccession.Succession03>().Last().DTable.Rows[0].ItemArray);
 
         main.tabCon.TabPages.Clear();
         Click("セキュリティ");
-        UControl.UserControl10 u = Tab<UControl.UserControl10>();
-        u.DTable.Rows.Add("Get_Assembly", "3");
-        u.btnSave.PerformClick();
+        Tab<UControl.UserControl10>().DTable.Rows.Add("Get_Assembly", "3");
+        Tab<UControl.UserControl10>().btnSave.PerformClick();
         msg = OnDialog();
         Click("アセンブリ読込み");
         Assert.Equal("権限がありません。", msg());
@@ -124,37 +126,31 @@ public class JobTests : IDisposable
     public void DefPrint_RowsOfThisHost()
     {
         Sql("delete from T_PRINTERINFO; insert into T_PRINTERINFO (TERMNAME, PNAME) values ('" + System.Net.Dns.GetHostName() + "', 'P1'), ('other', 'P2')");
-        DataTable dt = null;
-        OnDialog(f => { dt = ((UForm.formView6)f).DTable; f.Close(); });
-        Click("通常使うプリンターの設定");
-        Assert.Equal("P1", dt.Rows.Cast<DataRow>().Single()["プリンタ名称"]);
+        Dialog<UForm.formView6>("通常使うプリンターの設定", f => Assert.Equal("P1", f.DTable.Rows.Cast<DataRow>().Single()["プリンタ名称"]));
     }
 
     [Fact]
     public void HRINI_SaveAndCancel()
     {
-        OnDialog(f => { ((INI.IniSetForm)f).DTable.Rows[0][1] = "9"; f.Close(); });
-        Click("環境設定");
-        Assert.Equal(0, new IniFileHandler(Ini).GetIniInt("Main", "MenuLevel", -1));
-        OnDialog(f => { ((INI.IniSetForm)f).DTable.Rows[0][1] = "9"; ((INI.IniSetForm)f).btnSave.PerformClick(); });
-        Click("環境設定");
-        Assert.Equal(9, new IniFileHandler(Ini).GetIniInt("Main", "MenuLevel", -1));
+        Dialog<INI.IniSetForm>("環境設定", f => f.DTable.Rows[0][1] = "9");
+        Assert.Equal(0, new IniFileHandler(P("UseDBAccess.ini")).GetIniInt("Main", "MenuLevel", -1));
+        Dialog<INI.IniSetForm>("環境設定", f => { f.DTable.Rows[0][1] = "9"; f.btnSave.PerformClick(); });
+        Assert.Equal(9, new IniFileHandler(P("UseDBAccess.ini")).GetIniInt("Main", "MenuLevel", -1));
         Assert.Equal(16, Open().pnlMenu.Controls.Count);
     }
 
-    static void Zip(string strFile, string strEntry, string strXml)
+    void Zip(string strFile, string strEntry, string strXml)
     {
-        using (ZipArchive z = ZipFile.Open(strFile, ZipArchiveMode.Create))
+        using (ZipArchive z = ZipFile.Open(P(strFile), ZipArchiveMode.Create))
         using (StreamWriter w = new StreamWriter(z.CreateEntry(strEntry).Open())) { w.Write(strXml); }
     }
 
     [Fact]
     public void Office2Txt_FindsTextInDocxAndXlsx()
     {
-        Zip(P("a.docx"), "word/document.xml", "<w:document xmlns:w='w'><w:body><w:p><w:r><w:t>検査</w:t></w:r><w:r><w:t>結果</w:t></w:r></w:p><w:p><w:r><w:t>他</w:t></w:r></w:p></w:body></w:document>");
-        Zip(P("b.xlsx"), "xl/sharedStrings.xml", "<sst xmlns='x'><si><t>検査日</t></si><si><t>氏名</t></si></sst>");
-        OnDialog(f => { UForm.Office2Txt o = (UForm.Office2Txt)f; o.txtFolder.Text = strDir; o.txtFind.Text = "検査"; o.btnOK.PerformClick(); });
-        Click("エクセルに Word に PowerPoint に");
+        Zip("a.docx", "word/document.xml", "<d><p><r><t>検査</t></r><r><t>結果</t></r></p><p><t>他</t></p></d>");
+        Zip("b.xlsx", "xl/sharedStrings.xml", "<sst><si><t>検査日</t></si><si><t>氏名</t></si></sst>");
+        Dialog<UForm.Office2Txt>("エクセルに Word に PowerPoint に", f => { f.txtFolder.Text = strDir; f.txtFind.Text = "検査"; f.btnOK.PerformClick(); });
         Assert.Equal("エクセルに Word に PowerPoint に (検査)", main.tabCon.SelectedTab.Text);
         Assert.Equal(new[] { "a.docx 検査結果", "b.xlsx 検査日" }, Tab<USuccession.Succession03>().DTable.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]).OrderBy(x => x));
     }
@@ -162,16 +158,15 @@ public class JobTests : IDisposable
     [Fact]
     public void PictureResize_SavesJpegOfWidth()
     {
-        using (Bitmap b = new Bitmap(200, 100)) { b.Save(P("a.png")); }
-        OnDialog(f => { UForm.PictureResize r = (UForm.PictureResize)f; r.lstFiles.Items.Add(P("a.png")); r.txtWidth.Text = "50"; OnDialog(); r.btnRun.PerformClick(); f.Close(); });
-        Click("画像リサイズ");
-        using (Image i = Image.FromFile(P("SecondaryUseで圧縮/a.jpg"))) { Assert.Equal(new Size(50, 25), i.Size); }
+        new Bitmap(200, 100).Save(P("a.png"));
+        Dialog<UForm.PictureResize>("画像リサイズ", f => { f.lstFiles.Items.Add(P("a.png")); f.txtWidth.Text = "50"; OnDialog(); f.btnRun.PerformClick(); });
+        Assert.Equal(new Size(50, 25), Image.FromFile(P("SecondaryUseで圧縮/a.jpg")).Size);
     }
 
     [Fact]
     public void ImageLauncher_ShowsImages()
     {
-        using (Bitmap b = new Bitmap(30, 20)) { b.Save(P("a.png")); }
+        new Bitmap(30, 20).Save(P("a.png"));
         Click("画像LAUNCHER");
         Click("画像LAUNCHER");
         Tab<UForm.ViewPictureBox>().OpenImage(P("a.png"));
@@ -182,10 +177,7 @@ public class JobTests : IDisposable
     [Fact]
     public void WordPad_ProposesPatientNo()
     {
-        string str = null;
-        OnDialog(f => { str = ((WordPad.WordForm1)f).sfd.FileName; f.Close(); });
-        Click("WordPad");
-        Assert.Equal("DUMMY", str);
+        Dialog<WordPad.WordForm1>("WordPad", f => Assert.Equal("DUMMY", f.sfd.FileName));
     }
 
     [Fact]
@@ -214,8 +206,7 @@ public class JobTests : IDisposable
     [Fact]
     public void DocFiles_ListsFolder()
     {
-        Directory.CreateDirectory(P("doc"));
-        File.WriteAllText(P("doc/a.txt"), "a");
+        File.WriteAllText(Directory.CreateDirectory(P("doc")).FullName + "/a.txt", "a");
         Click("doc Files");
         Assert.Equal("a.txt", Tab<UControl.UserControl11>().lstFiles.Items[0]);
     }
@@ -224,31 +215,23 @@ public class JobTests : IDisposable
     public void Dicom_NewestFirst()
     {
         Directory.CreateDirectory(P("dicom"));
-        File.WriteAllText(P("dicom/old.dcm"), "a");
-        File.SetLastWriteTime(P("dicom/old.dcm"), DateTime.Now.AddDays(-1));
-        File.WriteAllText(P("dicom/new.dcm"), "ab");
-        DataTable dt = null;
-        OnDialog(f => { dt = ((UForm.Form18)f).DTable; f.Close(); });
-        Click("DICOM受付状況確認");
-        Assert.Equal(new object[] { "new.dcm", "old.dcm" }, dt.Rows.Cast<DataRow>().Select(r => r[0]));
+        File.WriteAllText(P("dicom/old"), "a");
+        File.SetLastWriteTime(P("dicom/old"), DateTime.Now.AddDays(-1));
+        File.WriteAllText(P("dicom/new"), "a");
+        Dialog<UForm.Form18>("DICOM受付状況確認", f => Assert.Equal(new object[] { "new", "old" }, f.DTable.Rows.Cast<DataRow>().Select(r => r[0])));
     }
 
     [Fact]
     public void Report_FillsOrBlanks()
     {
-        string str = null, strBlank = null;
-        OnDialog(f =>
+        Dialog<UForm.fReport>("報告書", f =>
         {
-            UForm.fReport r = (UForm.fReport)f;
-            r.SetParam("P01", "山田", "2026", "report.txt");
-            str = r.GetReportText();
-            r.SetBlankPrinting(true);
-            strBlank = r.GetReportText();
-            f.Close();
+            Assert.Contains("氏名: \n", f.txtReport.Text);
+            f.SetParam("P01", "山田", "2026", "report.txt");
+            Assert.Contains("氏名: 山田", f.GetReportText());
+            f.SetBlankPrinting(true);
+            Assert.Contains("氏名: \n", f.GetReportText());
         });
-        Click("報告書");
-        Assert.Contains("氏名: 山田", str);
-        Assert.Contains("氏名: \n", strBlank);
     }
 
     [Fact]
@@ -271,17 +254,14 @@ public class JobTests : IDisposable
         foreach (string s in new[] { "orcl_okitlhr", "errorlog" }) { Sql("drop table if exists t_mig; create table t_mig (id int, name text)", s); }
         Sql("insert into t_mig values (1, 'a'), (2, null)");
         Func<string> msg = null;
-        OnDialog(f =>
+        Dialog<DataMigration.DMForm1>("データベース移行ツール", f =>
         {
-            DataMigration.DMForm1 d = (DataMigration.DMForm1)f;
-            d.cmbSource.SelectedItem = "orcl_okitlhr";
-            d.cmbTarget.SelectedItem = "errorlog";
-            d.txtTable.Text = "t_mig";
+            f.cmbSource.SelectedItem = "orcl_okitlhr";
+            f.cmbTarget.SelectedItem = "errorlog";
+            f.txtTable.Text = "t_mig";
             msg = OnDialog();
-            d.Migrate();
-            f.Close();
+            f.Migrate();
         });
-        Click("データベース移行ツール");
         Assert.Equal("2 件移行しました。", msg());
         Assert.Equal(2, Sql("select * from t_mig", "errorlog").Rows.Count);
     }
@@ -289,7 +269,7 @@ public class JobTests : IDisposable
     [Fact]
     public void MessageSend_RecordedByMsgStub()
     {
-        Environment.SetEnvironmentVariable("PATH", Path.GetFullPath("../../../../stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
+        Environment.SetEnvironmentVariable("PATH", Path.GetFullPath("../../../../stubs:") + Environment.GetEnvironmentVariable("PATH"));
         Environment.SetEnvironmentVariable("MSG_LOG", P("msg.log"));
         OnDialog(f => { f.Controls.OfType<TextBox>().First().Text = "こんにちは"; f.AcceptButton.PerformClick(); });
         Click("メッセージ送信");

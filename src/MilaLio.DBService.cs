@@ -47,9 +47,6 @@ namespace MilaLio.DBService
             }
         }
 
-        /// <summary>
-        /// 文ごとに一つの表を持つ DataSet を返す
-        /// </summary>
         public DataSet fill(string[] strSql)
         {
             DataSet ds = new DataSet();
@@ -67,9 +64,7 @@ namespace MilaLio.DBService
             return ds;
         }
 
-        /// <summary>
-        /// 値を @p0, @p1 … のパラメータで渡して実行し、件数を返す（エラーは -1）
-        /// </summary>
+        // 値は @p0, @p1 … のパラメータ。件数を返す（エラーは -1）
         public int execute(string strSql, object[] values)
         {
             try

@@ -99,17 +99,11 @@ namespace MilaLio.Forms
             set { this.dataGridView1.DataSource = value; }
         }
 
-        /// <summary>
-        /// 接続文字列（業務、エラーログ）
-        /// </summary>
         public void SetDBMS(params string[] strConnect)
         {
             this.strDBMS = strConnect;
         }
 
-        /// <summary>
-        /// SQL の置換値（利用者、パスワード、部署、職種、患者番号）
-        /// </summary>
         public void SetReplaceParams(params string[] strParams)
         {
             this.strReplaceParams = strParams;

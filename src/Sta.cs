@@ -35,9 +35,6 @@ namespace UseDBAccess
             return true;
         }
 
-        /// <summary>
-        /// 同じ名前のタブを選択して返す（無ければ null）
-        /// </summary>
         public static TabPage MainFormTabFind(string strName, TabControl tabCon)
         {
             foreach (TabPage tp in tabCon.TabPages)

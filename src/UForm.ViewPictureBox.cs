@@ -26,9 +26,6 @@ namespace UForm
             this.Controls.Add(btnOpen);
         }
 
-        /// <summary>
-        /// ファイルを閉じたまま表示できるよう、メモリに読み込む
-        /// </summary>
         internal void OpenImage(string strFile)
         {
             this.pic.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(strFile)));

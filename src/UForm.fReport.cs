@@ -25,17 +25,11 @@ namespace UForm
             this.Load += (s, e) => this.txtReport.Text = GetReportText();
         }
 
-        /// <summary>
-        /// {0} {1} {2} に入れる値と報告書ファイル名
-        /// </summary>
         public void SetParam(string str0, string str1, string str2, string strFile)
         {
             this.strParams = new string[] { str0, str1, str2, strFile };
         }
 
-        /// <summary>
-        /// true なら値を入れずに空欄で出す
-        /// </summary>
         public void SetBlankPrinting(bool bBlankPrinting)
         {
             this.bBlank = bBlankPrinting;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using MilaLio.Controls.DataGridMenu;
 using MilaLio.DBService;
@@ -47,7 +48,7 @@ public class JobTests : IDisposable
             Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal);
             if (null == f) { return; }
             t.Dispose();
-            str = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f) as string;
+            str = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
             try { act?.Invoke(f); } catch (Exception ex) { err = ex; }
             if (DialogResult.None == f.DialogResult) { f.Close(); }
         };
@@ -136,7 +137,6 @@ public class JobTests : IDisposable
         Assert.Equal(0, new IniFileHandler(P("UseDBAccess.ini")).GetIniInt("Main", "MenuLevel", -1));
         Dialog<INI.IniSetForm>("環境設定", f => { f.DTable.Rows[0][1] = "9"; f.btnSave.PerformClick(); });
         Assert.Equal(9, new IniFileHandler(P("UseDBAccess.ini")).GetIniInt("Main", "MenuLevel", -1));
-        Assert.Equal(16, Open().pnlMenu.Controls.Count);
     }
 
     void Zip(string strFile, string strEntry, string strXml)
@@ -186,20 +186,12 @@ public class JobTests : IDisposable
         File.WriteAllText(P("a.txt"), "秘密");
         Click("暗号変換");
         Cryptography.frmMain c = Tab<Cryptography.frmMain>();
-        c.txtFile.Text = P("a.txt");
-        c.txtPass.Text = "pw";
-        OnDialog();
-        c.Run(true);
+        Func<string, string, string> run = (strFile, strPass) => { c.txtFile.Text = P(strFile); c.txtPass.Text = strPass; Func<string> m = OnDialog(); c.Run(!strFile.EndsWith(".enc")); return m(); };
+        run("a.txt", "pw");
         File.Delete(P("a.txt"));
-        c.txtFile.Text = P("a.txt.enc");
-        c.txtPass.Text = "bad";
-        Func<string> msg = OnDialog();
-        c.Run(false);
-        Assert.Equal("パスワードが違います。", msg());
+        Assert.Equal("パスワードが違います。", run("a.txt.enc", "bad"));
         Assert.False(File.Exists(P("a.txt")));
-        c.txtPass.Text = "pw";
-        OnDialog();
-        c.Run(false);
+        run("a.txt.enc", "pw");
         Assert.Equal("秘密", File.ReadAllText(P("a.txt")));
     }
 

@@ -8,9 +8,8 @@ namespace BBSQL_CHK_for.NET2
     /// <summary>
     /// SQL を orcl_okitlhr で実行して結果を表示する
     /// </summary>
-    public class frmMain : Form
+    public class frmMain : BaseForm
     {
-        public BaseForm formOwner;
         internal TextBox txtSql = new TextBox() { Multiline = true, Dock = DockStyle.Top, Height = 100 };
         internal DataGridView dgvResult = new DataGridView() { Dock = DockStyle.Fill, ReadOnly = true };
         internal Button btnRun = new Button() { Text = "実行", Dock = DockStyle.Top };

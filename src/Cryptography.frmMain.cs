@@ -10,7 +10,7 @@ namespace Cryptography
     /// <summary>
     /// ファイルをパスワードで暗号化 (FILE.enc) ・復号する。.enc は salt, IV, 照合値, 暗号文の順
     /// </summary>
-    public class frmMain : Form
+    public class frmMain : BaseForm
     {
         internal TextBox txtFile = new TextBox() { Dock = DockStyle.Top };
         internal TextBox txtPass = new TextBox() { Dock = DockStyle.Top, UseSystemPasswordChar = true };

@@ -21,9 +21,10 @@ namespace UControl
             };
             this.Load += (s, e) =>
             {
-                if (Directory.Exists(Folder()))
+                string strFolder = Folder();
+                if (Directory.Exists(strFolder))
                 {
-                    foreach (string str in Directory.GetFiles(Folder())) { this.lstFiles.Items.Add(Path.GetFileName(str)); }
+                    foreach (string str in Directory.GetFiles(strFolder)) { this.lstFiles.Items.Add(Path.GetFileName(str)); }
                 }
             };
         }

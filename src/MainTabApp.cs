@@ -54,7 +54,7 @@ namespace UseDBAccess
                 DataRow ar = dt.NewRow();
 
                 if (mp.dgv.Columns[nx].Visible
-                    && mp.dgv.Columns[nx].ValueType.Name != "Byte[]")
+                    && mp.dgv.Columns[nx].ValueType?.Name != "Byte[]")
                 {
                     // NO counts only the kept columns, so if grid columns 0 and 2 are visible and
                     // column 1 is hidden, they get NO 1 and 2.
@@ -66,7 +66,7 @@ namespace UseDBAccess
                     for (int ni = 0; ni < mp.dgv.SelectedRows.Count; ni++)
                     {
                         ar[string.Format("データ{0}", ni + 1)]
-                            = mp.dgv.SelectedRows[ni].Cells[nx].Value.ToString();
+                            = Convert.ToString(mp.dgv.SelectedRows[ni].Cells[nx].Value);
                     }
                     dt.Rows.Add(ar);
                 }
@@ -610,9 +610,12 @@ namespace UseDBAccess
             psi.ErrorDialog = true;
             psi.RedirectStandardOutput = true;
 
-            Process p = Process.Start(psi);
-            // The UI thread waits until msg.exe has finished.
-            p.WaitForExit();
+            using (Process p = Process.Start(psi))
+            {
+                // The UI thread reads the verbose output and waits until msg.exe has finished.
+                p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+            }
         }
     }
 }

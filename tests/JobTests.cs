@@ -109,9 +109,11 @@ public class JobTests : IDisposable
         Click("行列入替");
         Assert.Equal("行を選択してください。", msg());
         g.Rows[0].Selected = g.Rows[1].Selected = true;
+        g.Columns.Add("メモ", "メモ");
         Click("行列入替");
-        Assert.Equal(new object[] { 1, "名称", g.SelectedRows[0].Cells[0].Value, g.SelectedRows[1].Cells[0].Value },
-            Application.OpenForms.OfType<USuccession.Succession03>().Last().DTable.Rows[0].ItemArray);
+        DataTable dt = Application.OpenForms.OfType<USuccession.Succession03>().Last().DTable;
+        Assert.Equal(new object[] { 1, "名称", g.SelectedRows[0].Cells[0].Value, g.SelectedRows[1].Cells[0].Value }, dt.Rows[0].ItemArray);
+        Assert.Equal(new object[] { 4, "メモ", "", "" }, dt.Rows[3].ItemArray);
 
         main.tabCon.TabPages.Clear();
         Click("セキュリティ");
@@ -263,8 +265,9 @@ public class JobTests : IDisposable
     {
         Environment.SetEnvironmentVariable("PATH", Path.GetFullPath("../../../../stubs:") + Environment.GetEnvironmentVariable("PATH"));
         Environment.SetEnvironmentVariable("MSG_LOG", P("msg.log"));
-        OnDialog(f => { f.Controls.OfType<TextBox>().First().Text = "こんにちは"; f.AcceptButton.PerformClick(); });
+        string str = new string('あ', 30000);
+        OnDialog(f => { f.Controls.OfType<TextBox>().First().Text = str; f.AcceptButton.PerformClick(); });
         Click("メッセージ送信");
-        Assert.Equal("localhost: こんにちは\n", File.ReadAllText(P("msg.log")));
+        Assert.Equal("localhost: " + str + "\n", File.ReadAllText(P("msg.log")));
     }
 }

@@ -72,16 +72,16 @@ namespace UseDBAccess
             this.strtooltip = ini.GetIniString(strAppName, "tooltip" + bt.Tag.ToString(), string.Empty);
             this.bHideMain = ini.GetIniBool(strAppName, "HideMain" + bt.Tag.ToString(), false);
 
-            this.strMethod = ini.GetIniString(strAppName, "method" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
-            this.strClass = ini.GetIniString(strAppName, "class" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
+            this.strMethod = ini.GetIniString(strAppName, "method" + bt.Tag.ToString(), string.Empty).Split(delimiter);
+            this.strClass = ini.GetIniString(strAppName, "class" + bt.Tag.ToString(), string.Empty).Split(delimiter);
 
             this.wState = ini.GetIniInt(strAppName, "wstate" + bt.Tag.ToString(), 0);
-            this.strWTitle = ini.GetIniString(strAppName, "WTitle" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
+            this.strWTitle = ini.GetIniString(strAppName, "WTitle" + bt.Tag.ToString(), string.Empty).Split(delimiter);
 
-            this.strMTitle = ini.GetIniString(strAppName, "menuTitle" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
-            this.strMPrg = ini.GetIniString(strAppName, "menuPrg" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
-            this.strMParam = ini.GetIniString(strAppName, "menuParam" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
-            this.strMEnable = ini.GetIniString(strAppName, "menuEnable" + bt.Tag.ToString(), string.Empty).Split(new char[] { '^' });
+            this.strMTitle = ini.GetIniString(strAppName, "menuTitle" + bt.Tag.ToString(), string.Empty).Split(delimiter);
+            this.strMPrg = ini.GetIniString(strAppName, "menuPrg" + bt.Tag.ToString(), string.Empty).Split(delimiter);
+            this.strMParam = ini.GetIniString(strAppName, "menuParam" + bt.Tag.ToString(), string.Empty).Split(delimiter);
+            this.strMEnable = ini.GetIniString(strAppName, "menuEnable" + bt.Tag.ToString(), string.Empty).Split(delimiter);
 
             // INI settings never set other-user mode; only GetMasterParam can make OtherUser
             // non-zero.
@@ -119,16 +119,16 @@ namespace UseDBAccess
             this.strtooltip = dr["tooltip"].ToString();
             this.bHideMain = dr["hidemain"].ToString() == "1" ? true : false;
 
-            this.strMethod = dr["method"].ToString().Split(new char[] { '^' });
-            this.strClass = dr["class"].ToString().Split(new char[] { '^' });
+            this.strMethod = dr["method"].ToString().Split(delimiter);
+            this.strClass = dr["class"].ToString().Split(delimiter);
 
             this.wState = Tool.atoi(dr["wstate"].ToString());
-            this.strWTitle = dr["wtitle"].ToString().Split(new char[] { '^' });
+            this.strWTitle = dr["wtitle"].ToString().Split(delimiter);
 
-            this.strMTitle = dr["menutitle"].ToString().Split(new char[] { '^' });
-            this.strMPrg = dr["menuprg"].ToString().Split(new char[] { '^' });
-            this.strMParam = dr["menuparam"].ToString().Split(new char[] { '^' });
-            this.strMEnable = dr["enable"].ToString().Split(new char[] { '^' });
+            this.strMTitle = dr["menutitle"].ToString().Split(delimiter);
+            this.strMPrg = dr["menuprg"].ToString().Split(delimiter);
+            this.strMParam = dr["menuparam"].ToString().Split(delimiter);
+            this.strMEnable = dr["enable"].ToString().Split(delimiter);
         }
     }
 }

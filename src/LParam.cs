@@ -109,7 +109,7 @@ namespace UseDBAccess
 
             // Flags count as set only when the column is exactly "1"; other values such as "Y" or
             // "true" read as false.
-            this.bParamOP = dr["ParamOP"].ToString() == "1" ? true : false;
+            this.bParamOP = dr["ParamOP"].ToString() == "1";
             this.OtherUser = Tool.atoi(dr["OTHERUSER"].ToString());
             this.npExit = Tool.atoi(dr["pexit"].ToString());
             this.nCert = Tool.atoi(dr["cert"].ToString());
@@ -117,7 +117,7 @@ namespace UseDBAccess
             this.nInForm = Tool.atoi(dr["inform"].ToString());
             this.nInLoop = Tool.atoi(dr["inloop"].ToString());
             this.strtooltip = dr["tooltip"].ToString();
-            this.bHideMain = dr["hidemain"].ToString() == "1" ? true : false;
+            this.bHideMain = dr["hidemain"].ToString() == "1";
 
             this.strMethod = dr["method"].ToString().Split(delimiter);
             this.strClass = dr["class"].ToString().Split(delimiter);

@@ -191,7 +191,7 @@ namespace UseDBAccess
             // saved settings; this happens only on Yes with restart asked for.
             if (dr == DialogResult.Yes)
             {
-                if (bRestart == true)
+                if (bRestart)
                 {
                     Process.Start(Application.ExecutablePath);
                     Application.Exit();
@@ -273,7 +273,7 @@ namespace UseDBAccess
                 frm.SetParam(string.Empty, string.Empty, string.Empty, mp.strOptions);
                 // Blank printing is on only when Param is exactly "True"; "true" or "1" leave it
                 // off.
-                frm.SetBlankPrinting(mp.strParam == "True" ? true : false);
+                frm.SetBlankPrinting(mp.strParam == "True");
                 frm.SetOwner(mp.fOwner, mp.tabCon);
                 mp.ShowDialog(frm);
             }
@@ -581,8 +581,7 @@ namespace UseDBAccess
         /// </summary>
         public void MessageSend(MilaLio.Controls.DataGridMenu.MenuParam mp)
         {
-            string ssmsg = string.Format("{0} に送信するメッセージ", mp.strOptions);
-            string msg = Microsoft.VisualBasic.Interaction.InputBox(ssmsg, mp.strTitle);
+            string msg = Microsoft.VisualBasic.Interaction.InputBox(string.Format("{0} に送信するメッセージ", mp.strOptions), mp.strTitle);
             // An empty entry ends the action here, so Cancel in the InputBox sends nothing.
             if (msg == string.Empty)
             {
